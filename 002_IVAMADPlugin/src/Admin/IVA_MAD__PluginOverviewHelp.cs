@@ -1,0 +1,315 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using IVA_MAD_Plugin.Properties;
+using VideoOS.Platform;
+using VideoOS.Platform.Client;
+using VideoOS.Platform.Live;
+using System.IO.Pipes;
+using System.IO;
+using IxdalinAnalyticsServiceCommunicationDefinitions;
+
+namespace IVA_MAD_Plugin.Admin
+{
+    /// <summary>
+    /// Example of an overview control.
+    /// </summary>
+    public class IVA_MAD__PluginOverviewHelp : UserControl
+    {
+        private int _counter = 0;
+        private System.ComponentModel.IContainer components = null;
+        private Label _statusLable;
+        private PictureBox _pictureBoxStatus;
+        private TreeView _statusTreeView;
+        private TextBox _debugBox;
+        private Label label1;
+        private GroupBox groupBox1;
+        private Timer _updateTimer = new Timer();
+        private bool _expandOk = true;
+        private bool _expandFault = true;
+
+        /// <summary>
+        /// Constructs an instance of IVA_MAD__PluginOverviewHelp
+        /// </summary>
+        public IVA_MAD__PluginOverviewHelp()
+        {
+            InitializeComponent();
+            _updateTimer.Interval = 500;
+            _updateTimer.Tick += _updateTimer_Tick;
+            _updateTimer.Start();
+        }
+
+        ~IVA_MAD__PluginOverviewHelp()
+        {
+            _updateTimer.Tick -= _updateTimer_Tick;
+            _updateTimer.Stop();
+            _updateTimer = null;
+        }
+
+        /// <summary>
+        /// Polls the service's named pipe, reads one tab-separated status line and rebuilds the
+        /// camera tree from it.
+        /// </summary>
+        private void _updateTimer_Tick(object sender, EventArgs e)
+        {
+            try
+            {
+                // The first tick comes after 500 ms so status shows quickly; later polls run every
+                // 2 seconds.
+                _updateTimer.Interval = 2000;
+                using (NamedPipeClientStream pipeClient = new NamedPipeClientStream(".",
+                    CommonStrings.NamedPipeName, PipeDirection.In))
+                {
+                    // The counter advances on every poll so the status text changes visibly even
+                    // when its meaning stays the same.
+                    _counter++;
+
+                    try
+                    {
+                        // Wait for 500 milliseconds for the connect to occur
+                        pipeClient.Connect(500);
+                    }
+                    catch (Exception ex)
+                    {
+                        // Alternating the punctuation on each failed poll shows the panel is still
+                        // polling while the service is down.
+                        if (_counter % 2 == 1)
+                            _statusLable.Text = "Service not running.";
+                        else
+                            _statusLable.Text = "Service not running!";
+
+                        _pictureBoxStatus.Image = Resources.icon_video_IVA_LowRes_11838_red16;
+                        _statusTreeView.Nodes.Clear();
+
+                    }
+                    // Connect failures are handled above without returning, so this check is what
+                    // stops a read on an unconnected pipe.
+                    if (!pipeClient.IsConnected)
+                    {
+                        this.Update();
+                        return;
+                    }
+                    using (StreamReader sr = new StreamReader(pipeClient))
+                    {
+                        // Display the read text to the console
+                        string temp;
+                        if ((temp = sr.ReadLine()) != null)
+                        {
+                            // Cycling through 1 to 3 dots shows each successful read; the counter
+                            // also moves on failed connects, so the sequence can skip.
+                            _counter++;
+                            if (_counter % 3 == 0)
+                                _statusLable.Text = "Connected.   ";
+                            else if (_counter % 3 == 1)
+                                _statusLable.Text = "Connected..  ";
+                            else
+                                _statusLable.Text = "Connected... ";
+                        }
+
+                        _pictureBoxStatus.Image = Resources.icon_video_IVA_LowRes_11838_green16;
+
+                        // Save expandation state of treeview nodes
+                        if (_statusTreeView.Nodes.Count == 2)
+                        {
+                            // Saves expansion only for groups that had children; a group rebuilt
+                            // while empty would otherwise report collapsed and lose the user's
+                            // choice.
+                            if (_statusTreeView.Nodes[0].Nodes.Count > 0)
+                                _expandFault = _statusTreeView.Nodes[0].IsExpanded;
+
+                            if (_statusTreeView.Nodes[1].Nodes.Count > 0)
+                                _expandOk = _statusTreeView.Nodes[1].IsExpanded;
+                        }
+
+                        // Field 0 is the keep-alive marker; each later field is
+                        // "name<>eventCount<>True|False" for one camera.
+                        string[] p = Regex.Split(temp, "\t");
+
+                        _debugBox.Text = temp;
+
+                        // A line with no camera fields leaves the old tree in place rather than
+                        // clearing it.
+                        if (p.Count() == 1)
+                            return;
+
+                        if ((p.Count() == 2) && (p[1] == ""))
+                            return;
+
+                        _statusTreeView.Nodes.Clear();
+
+                        TreeNode NodeOk = new TreeNode("OK");
+                        TreeNode NodeFaulty = new TreeNode("Faulty");
+                        {
+                            TreeNode Node;
+                            for (int i = 0; i < p.Count(); i++)
+                            {
+                                string node = p[i];
+                                // If the first field is not the keep-alive marker the loop stops,
+                                // leaving both groups empty.
+                                if (i == 0)
+                                {
+                                    if (node == CommonStrings.KeepAliveMessages)
+                                        continue;
+                                    else
+                                        break; // Nothing to do here
+                                }
+
+                                string[] result = Regex.Split(node, "<>");
+                                // Fields that do not split into exactly three parts are skipped.
+                                if (result.Count() == 3)
+                                {
+                                    int eventCount = 0;
+                                    // An unparsable count becomes 0 instead of dropping the
+                                    // camera.
+                                    int.TryParse(result[1], out eventCount);
+                                    Node = new IVACameraTreeNode(result[0], eventCount);
+
+                                    if (result[2] == "True")
+                                        NodeOk.Nodes.Add(Node);
+                                    else
+                                        NodeFaulty.Nodes.Add(Node);
+                                }
+                            }
+
+                        }
+                        // Faulty is added first so it is Nodes[0]; the expansion save above relies
+                        // on this order.
+                        _statusTreeView.Nodes.Add(NodeFaulty);
+                        _statusTreeView.Nodes.Add(NodeOk);
+
+                        if (_expandFault)
+                            _statusTreeView.Nodes[0].Expand();
+                        if (_expandOk)
+                            _statusTreeView.Nodes[1].Expand();
+                    }
+                }
+                this.Update();
+
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this._statusLable = new System.Windows.Forms.Label();
+            this._statusTreeView = new System.Windows.Forms.TreeView();
+            this._debugBox = new System.Windows.Forms.TextBox();
+            this._pictureBoxStatus = new System.Windows.Forms.PictureBox();
+            this.label1 = new System.Windows.Forms.Label();
+            this.groupBox1 = new System.Windows.Forms.GroupBox();
+            ((System.ComponentModel.ISupportInitialize)(this._pictureBoxStatus)).BeginInit();
+            this.groupBox1.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // _statusLable
+            // 
+            this._statusLable.AutoSize = true;
+            this._statusLable.Location = new System.Drawing.Point(28, 21);
+            this._statusLable.Name = "_statusLable";
+            this._statusLable.Size = new System.Drawing.Size(16, 13);
+            this._statusLable.TabIndex = 1;
+            this._statusLable.Text = "...";
+            // 
+            // _statusTreeView
+            // 
+            this._statusTreeView.Location = new System.Drawing.Point(6, 72);
+            this._statusTreeView.Name = "_statusTreeView";
+            this._statusTreeView.Size = new System.Drawing.Size(371, 256);
+            this._statusTreeView.TabIndex = 5;
+            // 
+            // _debugBox
+            // 
+            this._debugBox.Location = new System.Drawing.Point(6, 248);
+            this._debugBox.Multiline = true;
+            this._debugBox.Name = "_debugBox";
+            this._debugBox.Size = new System.Drawing.Size(371, 63);
+            this._debugBox.TabIndex = 6;
+            this._debugBox.Visible = false;
+            // 
+            // _pictureBoxStatus
+            // 
+            this._pictureBoxStatus.Image = Resources.icon_video_IVA_LowRes_11838_red16;
+            this._pictureBoxStatus.Location = new System.Drawing.Point(6, 18);
+            this._pictureBoxStatus.Name = "_pictureBoxStatus";
+            this._pictureBoxStatus.Size = new System.Drawing.Size(16, 16);
+            this._pictureBoxStatus.TabIndex = 4;
+            this._pictureBoxStatus.TabStop = false;
+            // 
+            // label1
+            // 
+            this.label1.AutoSize = true;
+            this.label1.Location = new System.Drawing.Point(3, 56);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(48, 13);
+            this.label1.TabIndex = 7;
+            this.label1.Text = "Cameras";
+            // 
+            // groupBox1
+            // 
+            this.groupBox1.Controls.Add(this._pictureBoxStatus);
+            this.groupBox1.Controls.Add(this._statusLable);
+            this.groupBox1.Location = new System.Drawing.Point(0, 3);
+            this.groupBox1.Name = "groupBox1";
+            this.groupBox1.Size = new System.Drawing.Size(377, 40);
+            this.groupBox1.TabIndex = 8;
+            this.groupBox1.TabStop = false;
+            this.groupBox1.Text = "Status";
+            // 
+            // IVA_MAD__PluginOverviewHelp
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.groupBox1);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this._debugBox);
+            this.Controls.Add(this._statusTreeView);
+            this.Name = "IVA_MAD__PluginOverviewHelp";
+            this.Size = new System.Drawing.Size(380, 362);
+            ((System.ComponentModel.ISupportInitialize)(this._pictureBoxStatus)).EndInit();
+            this.groupBox1.ResumeLayout(false);
+            this.groupBox1.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        /// <summary>
+        /// Camera node in the status tree, shown as the event count right-aligned in 6 characters,
+        /// then the camera name.
+        /// </summary>
+        internal class IVACameraTreeNode : TreeNode
+        {
+            internal string Item { get; private set; }
+            internal long EventCount { get; private set; }
+
+            internal IVACameraTreeNode(string item, int nofEvents)
+            {
+                this.Item = item;
+                EventCount = nofEvents;
+                this.Text = this.ToString();
+            }
+
+            public override string ToString()
+            {
+                // For example, 42 events on "Cam1" shows as "    42: Cam1".
+                return string.Format("{0,6}: {1}", EventCount, this.Item);
+            }
+
+        }                           
+    }
+
+}
