@@ -104,7 +104,10 @@ namespace IVA_MAD_Plugin
             if (_connected)
             {
                 Application.EnableVisualStyles();
-                Application.Run(new ServiceMain());
+                if (deamon)
+                    Application.Run(new MyCustomApplicationContext());
+                else
+                    Application.Run(new ServiceMain());
             }
             else {
                 SendLog(true, "Not able to log in to localhost.",ref logFileName);

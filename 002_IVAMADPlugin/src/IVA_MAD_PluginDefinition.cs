@@ -266,8 +266,8 @@ namespace IVA_MAD_Plugin
         /// <returns>A UserControl to show in the Management Application when the TreeNode is clicked</returns>
         public override UserControl GenerateUserControl()
         {
-            // A new HelpPage is created on every call; the field keeps only the latest one.
-            _treeNodeInofUserControl = new HelpPage();
+            // A new overview panel is created on every call; the field keeps only the latest one.
+            _treeNodeInofUserControl = new IVA_MAD__PluginOverviewHelp();
             return _treeNodeInofUserControl;
         }
 
