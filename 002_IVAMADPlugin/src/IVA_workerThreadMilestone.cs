@@ -66,6 +66,9 @@ namespace IVA_MAD_Plugin
                     OnErrorEvent;
                 _metadataLiveSource.Close();
             }
+            // A closed worker raises no heartbeat alarm.
+            if (_heartbeatTimer != null)
+                _heartbeatTimer.Stop();
             _count = 0;
             if (_vcdDecoder != null)
             {
