@@ -99,6 +99,19 @@ namespace VideoOS.Platform
         {
             return string.Format("Kind:{0}, ObjectId:{1}, FolderType:{2}", Kind, ObjectId, FolderType);
         }
+
+        /// <summary>
+        /// Two FQIDs of the same item are equal.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is FQID && obj.ToString() == ToString();
+        }
+
+        public override int GetHashCode()
+        {
+            return ToString().GetHashCode();
+        }
     }
 
     public class Item
