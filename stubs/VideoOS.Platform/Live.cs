@@ -97,9 +97,7 @@ namespace VideoOS.Platform.Live
             }
             catch (Exception ex)
             {
-                var handler = ErrorEvent;
-                if (handler != null)
-                    handler(this, ex);
+                ErrorEvent?.Invoke(this, ex);
             }
         }
 

@@ -53,11 +53,12 @@ namespace VideoOS.Platform
     {
     }
 
+    /// <summary>
+    /// The server of an item; the site has one, at http://localhost.
+    /// </summary>
     public class ServerId
     {
-        internal static readonly ServerId Local = new ServerId { Uri = new Uri("http://localhost") };
-
-        public Uri Uri { get; set; }
+        internal static readonly ServerId Local = new ServerId();
     }
 
     /// <summary>
@@ -334,14 +335,12 @@ namespace VideoOS.Platform
         {
             Kind = kind;
             Name = name;
-            Image = image;
             NamePlural = namePlural;
             ItemManager = itemManager;
         }
 
         public Guid Kind { get; private set; }
         public string Name { get; private set; }
-        public Image Image { get; private set; }
         public string NamePlural { get; private set; }
         public ItemManager ItemManager { get; private set; }
         public Icon MapIcon { get; set; }
