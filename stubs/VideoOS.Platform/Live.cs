@@ -3,7 +3,6 @@
 // each line appended later, is one LiveContentEvent.
 using System;
 using System.IO;
-using System.Text;
 using System.Threading;
 
 namespace VideoOS.Platform.Live
@@ -75,7 +74,8 @@ namespace VideoOS.Platform.Live
                 using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
                 {
                     var buffer = new char[4096];
-                    var pending = new StringBuilder();
+                    // The start of a line whose end is not written yet.
+                    string pending = "";
                     while (!_closed)
                     {
                         int read = reader.Read(buffer, 0, buffer.Length);
@@ -84,13 +84,12 @@ namespace VideoOS.Platform.Live
                             Thread.Sleep(PollMilliseconds);
                             continue;
                         }
-                        pending.Append(buffer, 0, read);
+                        pending += new string(buffer, 0, read);
                         int end;
-                        while (!_closed && (end = pending.ToString().IndexOf('\n')) >= 0)
+                        while (!_closed && (end = pending.IndexOf('\n')) >= 0)
                         {
-                            string line = pending.ToString(0, end).TrimEnd('\r');
-                            pending.Remove(0, end + 1);
-                            Raise(line);
+                            Raise(pending.Substring(0, end).TrimEnd('\r'));
+                            pending = pending.Substring(end + 1);
                         }
                     }
                 }
