@@ -221,6 +221,9 @@ namespace IVA_MAD.Tests
                     Assert.Equal("Gates", config.Text);
                     Assert.Equal(new[] { "Ixdalin Entrance", "Ixdalin Parking" }, config.Nodes.Cast<TreeNode>().Select(node => node.Text));
                     Assert.True(TestSite.WaitFor(() => config.Nodes[0].ImageIndex == 1 && config.Nodes[1].ImageIndex == 0));
+                    Assert.Equal(0, config.ImageIndex);
+                    site.Send("parking", "counter|1|Out|people|1");
+                    Assert.True(TestSite.WaitFor(() => config.Nodes[1].ImageIndex == 1 && config.ImageIndex == 1));
                     var picture = TestSite.Find<PictureBox>(main, "pictureBox1");
                     Color first = ((Bitmap)picture.Image).GetPixel(20, 20);
                     Assert.True(TestSite.WaitFor(() => ((Bitmap)picture.Image).GetPixel(20, 20) != first));
@@ -243,7 +246,7 @@ namespace IVA_MAD.Tests
         }
 
         [Fact]
-        public void InjectSendsTheTestEventTwiceForTheSelectedCamera()
+        public void InjectSendsTheTestEventOnceForTheSelectedCamera()
         {
             using (var site = new TestSite())
             {
@@ -254,7 +257,7 @@ namespace IVA_MAD.Tests
                 });
                 string[] injected = site.Headers(IVA_MAD_PluginDefinition.EventMessageAnalyticsAlarm)
                     .Where(header => header.Contains("Class=\"Analytics\" CustomTag=\"IxdalinAnalyticsService\" Source=\"Ixdalin Parking\"")).ToArray();
-                Assert.Equal(2, injected.Length);
+                Assert.Single(injected);
             }
         }
 

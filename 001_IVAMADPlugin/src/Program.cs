@@ -72,10 +72,9 @@ namespace IVA_MAD_Plugin
                         VideoOS.Platform.SDK.Environment.Login(uriLocal, false);
                         _connected = true;
                     }
-                    catch (VideoOS.Platform.SDK.Platform.ServerNotFoundMIPException)
+                    catch (VideoOS.Platform.SDK.Platform.ServerNotFoundMIPException ex)
                     {
-                        // strMessage is still empty on the first failure, or it holds the previous
-                        // error's text.
+                        strMessage = "Server not found: " + ex.Message;
                         SendLog(true, strMessage, ref logFileName);
                     }
                     catch (VideoOS.Platform.SDK.Platform.InvalidCredentialsMIPException ex)
@@ -132,8 +131,9 @@ namespace IVA_MAD_Plugin
             if (_logfileName != LogFileName())
             {
                 _logfileName = LogFileName();
-                // Clearing the listeners drops the previous day's writer so only one file gets
-                // each message.
+                // Closing and clearing the listeners drops the previous day's writer so only one
+                // file gets each message.
+                Trace.Close();
                 Trace.Listeners.Clear();
                 Trace.Listeners.Add(new TextWriterTraceListener(path + @"\" + _logfileName));
             }

@@ -258,8 +258,6 @@ namespace IVA_MAD_Plugin
             if (analyticsEvent != null)
             {
                 EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("Server.NewEventCommand") { Data = analyticsEvent });
-                // The same event object, with the same ID, is sent twice.
-                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("Server.NewEventCommand") { Data = analyticsEvent });
             }
         }
         /// <summary>
@@ -356,7 +354,7 @@ namespace IVA_MAD_Plugin
 
         /// <summary>
         /// Builds one bundle from all workers each tick and sets each camera icon from isAlive. The
-        /// config icon is reset to red and is never set back to green.
+        /// config icon is green unless one of its cameras is not alive.
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
@@ -365,16 +363,15 @@ namespace IVA_MAD_Plugin
             string bundle = "";
             foreach (TreeNode configNode in treeViewSelected.Nodes)
             {
-                configNode.SelectedImageIndex = configNode.ImageIndex = 0;
-                // This is not reset per camera, so a camera whose lookup throws inherits the
-                // previous camera's state.
-                bool isAlive = false;
+                configNode.SelectedImageIndex = configNode.ImageIndex = 1;
                 foreach (TreeNode camNode in configNode.Nodes)
                 {
                     Item camera = camNode.Tag as Item;
+                    // Reset per camera, so a camera whose lookup throws is shown as not alive.
+                    bool isAlive = false;
                     try
                     {
-                        // A missing key or a null Tag throws. The catch swallows it, so that
+                        // A missing key or a null Tag throws. The catch logs it, and that
                         // camera is left out of the bundle.
                         isAlive = _workerThreads[configNode.Text + camera.FQID.ToString()]
                         .isAlive();
@@ -387,9 +384,9 @@ namespace IVA_MAD_Plugin
                         bundle += _workerThreads[configNode.Text + camera.FQID.ToString()].getEvents() + "<>";
                         bundle += isAlive;
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        EnvironmentManager.Instance.Log(true, _thread.Name, ex.Message);
                     }
                     if (isAlive)
                     {
