@@ -26,6 +26,11 @@ namespace IVA_MAD.Tests
     /// </summary>
     public class PluginTests
     {
+        /// <summary>
+        /// The parking camera's name in the detail control's test: braces are no format items.
+        /// </summary>
+        private const string Parking = "Ixdalin Parking {2}";
+
         private readonly IVA_MAD_PluginItemManager _manager = new IVA_MAD_PluginItemManager(IVA_MAD_PluginDefinition.IVA_MAD_PluginKind);
 
         private static FQID NewFQID()
@@ -38,10 +43,15 @@ namespace IVA_MAD.Tests
             return nodes.Cast<TreeNode>().Select(node => node.Text).ToArray();
         }
 
+        private static System.Windows.Forms.Timer PollTimer(IVA_MAD__PluginOverviewHelp overview)
+        {
+            return (System.Windows.Forms.Timer)typeof(IVA_MAD__PluginOverviewHelp).GetField("_updateTimer", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(overview);
+        }
+
         private static void StopPolling(IVA_MAD__PluginOverviewHelp overview)
         {
-            ((System.Windows.Forms.Timer)typeof(IVA_MAD__PluginOverviewHelp).GetField("_updateTimer", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(overview)).Stop();
+            PollTimer(overview).Stop();
         }
 
         [Fact]
@@ -83,6 +93,13 @@ namespace IVA_MAD.Tests
                     background.Close();
                 }
                 Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() == null, 10));
+
+                background.Init();
+                Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() != null, 20));
+                ((Process)typeof(IVA_MAD_PluginBackgroundPlugin).GetField("_serviceProcess", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(background)).Kill();
+                Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() == null, 10));
+                background.Close();
             }
         }
 
@@ -104,9 +121,11 @@ namespace IVA_MAD.Tests
         [Fact]
         public void DetailControlPicksIxdalinCamerasAndSavesTheSelectionAndSettings()
         {
-            using (new TestSite())
+            using (var site = new TestSite())
             using (var form = new Form { ClientSize = new Size(760, 720) })
             {
+                string siteXml = Path.Combine(site.Folder, "site.xml");
+                File.WriteAllText(siteXml, File.ReadAllText(siteXml).Replace("Ixdalin Parking", Parking));
                 var control = (IVA_MAD_PluginUserControl)_manager.GenerateDetailUserControl();
                 form.Controls.Add(control);
                 form.Show();
@@ -115,13 +134,7 @@ namespace IVA_MAD.Tests
                 var available = TestSite.Find<TreeView>(control, "treeViewAvailable");
                 var selected = TestSite.Find<TreeView>(control, "treeViewSelected");
                 var notice = TestSite.Find<GroupBox>(control, "_messageGroupBox");
-                Assert.Equal(new[] { "Ixdalin Entrance", "Ixdalin Parking" }, Texts(selected.Nodes));
-                Assert.False(notice.Visible);
-
-                TestSite.Find<Button>(control, "_removeAll").PerformClick();
-                Assert.Empty(selected.Nodes);
-                Assert.True(notice.Visible);
-                TestSite.Find<Button>(control, "button1").PerformClick();
+                Assert.Equal(new[] { "Ixdalin Entrance", Parking }, Texts(selected.Nodes));
                 Assert.False(notice.Visible);
 
                 TreeNode server = available.Nodes.Cast<TreeNode>().Single();
@@ -130,20 +143,33 @@ namespace IVA_MAD.Tests
                 TreeNode folder = server.Nodes.Cast<TreeNode>().Single();
                 folder.Expand();
                 Assert.True(TestSite.WaitFor(() => folder.Nodes.Count > 0 && folder.Nodes[0].Text != "...building"));
-                Assert.Equal(new[] { "Ixdalin Entrance", "Ixdalin Parking" }, Texts(folder.Nodes));
+                Assert.Equal(new[] { "Ixdalin Entrance", Parking }, Texts(folder.Nodes));
                 Assert.Equal(new[] { "Door" }, Texts(folder.Nodes[0].Nodes));
 
                 MethodInfo nodeClick = typeof(IVA_MAD_PluginUserControl).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
+                available.SelectedNode = folder;
+                nodeClick.Invoke(control, new object[] { available, new TreeNodeMouseClickEventArgs(folder, MouseButtons.Left, 1, 0, 0) });
+                TestSite.Find<Button>(control, "buttonAdd").PerformClick();
+                Assert.Equal(new[] { "Ixdalin Entrance", Parking }, Texts(selected.Nodes));
+                TestSite.Find<Button>(control, "button1").PerformClick();
+
+                selected.SelectedNode = selected.Nodes[0];
+                TestSite.Find<Button>(control, "_removeAll").PerformClick();
+                Assert.Empty(selected.Nodes);
+                Assert.True(notice.Visible);
+                TestSite.Find<Button>(control, "button1").PerformClick();
+                Assert.False(notice.Visible);
+
                 available.SelectedNode = folder.Nodes[1];
                 nodeClick.Invoke(control, new object[] { available, new TreeNodeMouseClickEventArgs(folder.Nodes[1], MouseButtons.Left, 1, 0, 0) });
                 TestSite.Find<Button>(control, "buttonAdd").PerformClick();
-                Assert.Equal(new[] { "Ixdalin Parking" }, Texts(selected.Nodes));
+                Assert.Equal(new[] { Parking }, Texts(selected.Nodes));
                 selected.SelectedNode = selected.Nodes[0];
                 TestSite.Find<Button>(control, "buttonRemove").PerformClick();
                 Assert.Empty(selected.Nodes);
                 nodeClick.Invoke(control, new object[] { available, new TreeNodeMouseClickEventArgs(folder.Nodes[0], MouseButtons.Left, 1, 0, 0) });
                 TestSite.Find<Button>(control, "_addAll").PerformClick();
-                Assert.Equal(new[] { "Ixdalin Entrance", "Ixdalin Parking" }, Texts(selected.Nodes));
+                Assert.Equal(new[] { "Ixdalin Entrance", Parking }, Texts(selected.Nodes));
 
                 TestSite.Find<RadioButton>(control, "_radioButtonSpecificEvents").Checked = true;
                 TestSite.Find<NumericUpDown>(control, "_numericUpDownCounterSampleValue").Value = 10;
@@ -230,6 +256,8 @@ namespace IVA_MAD.Tests
                 Assert.True(TestSite.WaitFor(() => status.Text.StartsWith("Service not running")));
                 Assert.Empty(tree.Nodes);
                 Assert.True(((Bitmap)picture.Image).GetPixel(8, 8).R > 150);
+                overview.Dispose();
+                Assert.False(PollTimer(overview).Enabled);
             }
             finally
             {
@@ -249,6 +277,12 @@ namespace IVA_MAD.Tests
                     writer.WriteLine("Other\tEntrance<>3<>True");
                     writer.Flush();
                 }
+                // The next poll is accepted, but no line comes for 6 seconds.
+                using (var server = new NamedPipeServerStream(CommonStrings.NamedPipeName, PipeDirection.Out))
+                {
+                    server.WaitForConnection();
+                    Thread.Sleep(6000);
+                }
             });
             serving.Start();
             var overview = new IVA_MAD__PluginOverviewHelp();
@@ -258,6 +292,8 @@ namespace IVA_MAD.Tests
                 Assert.True(TestSite.WaitFor(() => TestSite.Find<Label>(overview, "_statusLable").Text.StartsWith("Connected")));
                 Assert.Equal(new[] { "Faulty", "OK" }, Texts(tree.Nodes));
                 Assert.All(tree.Nodes.Cast<TreeNode>(), node => Assert.Empty(node.Nodes));
+                Assert.True(TestSite.WaitFor(() => TestSite.Find<Label>(overview, "_statusLable").Text.StartsWith("Service not running"), 4));
+                Assert.Empty(tree.Nodes);
             }
             finally
             {

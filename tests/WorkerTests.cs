@@ -42,7 +42,7 @@ namespace IVA_MAD.Tests
                 string[] events = site.Events();
                 Assert.Contains("Message=\"Configured message\" Name=\"Door\" Type=\"Line crossing\"", events[0]);
                 Assert.Contains("Source=\"Ixdalin Entrance\"", events[0]);
-                Assert.Equal("  Object: 4 (person) polygon 0.1,0.2 0.101,0.201 0.3,0.2 0.301,0.201 path 0.2,0.1 0.201,0.101 speed 1.5 m//s", events[3]);
+                Assert.Equal("  Object: 4 (person) polygon 0.1,0.2 0.101,0.201 0.3,0.2 0.301,0.201 path 0.2,0.1 0.201,0.101 speed 1.5 m/s", events[3]);
             }
         }
 
@@ -126,12 +126,15 @@ namespace IVA_MAD.Tests
             {
                 IVA_workerThreadMilestone talking = Start(TestSite.Entrance);
                 IVA_workerThreadMilestone silent = Start(TestSite.Parking);
+                IVA_workerThreadMilestone closed = Start(TestSite.Entrance);
                 site.Send("entrance", "counter|1|In|people|3");
-                Assert.True(TestSite.WaitFor(() => talking.isAlive()));
+                Assert.True(TestSite.WaitFor(() => talking.isAlive() && closed.isAlive()));
+                closed.close();
                 Assert.True(TestSite.WaitFor(() => site.Headers(IVA_MAD_PluginDefinition.EventMessageHeartbeatAlarm).Length == 1, 17));
                 Assert.False(talking.isAlive());
                 typeof(IVA_workerThreadMilestone).GetMethod("_heartbeatTimer_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(talking, new object[] { null, null });
+                Thread.Sleep(500);
                 talking.close();
                 silent.close();
                 string[] alarms = site.Headers(IVA_MAD_PluginDefinition.EventMessageHeartbeatAlarm);

@@ -66,9 +66,11 @@ namespace IVA_MAD_Plugin
                     OnErrorEvent;
                 _metadataLiveSource.Close();
             }
-            // A closed worker raises no heartbeat alarm.
+            // A closed worker raises no heartbeat alarm and samples no counters.
             if (_heartbeatTimer != null)
                 _heartbeatTimer.Stop();
+            if (_counterTimer != null)
+                _counterTimer.Stop();
             _count = 0;
             if (_vcdDecoder != null)
             {
@@ -109,7 +111,10 @@ namespace IVA_MAD_Plugin
             _selectItem1 = liveSource;
 
             if (_vcdDecoder != null)
+            {
+                _vcdDecoder.Dispose();
                 _vcdDecoder = null;
+            }
 
 
             {
@@ -268,8 +273,9 @@ namespace IVA_MAD_Plugin
                         EnvironmentManager.Instance.SendMessage(
                             new Message(MessageId.Server.NewEventCommand, generateAnalyticsEvent(name, type, number, vcdObject)));
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        EnvironmentManager.Instance.Log(true, "IVA_MAD_worker", "Error while sending an analytics event: " + ex.Message, null);
                     }
                 }
             }
@@ -291,8 +297,9 @@ namespace IVA_MAD_Plugin
                             EnvironmentManager.Instance.SendMessage(
                                 new Message(MessageId.Server.NewEventCommand, generateCounterEvent(counter.Key, counter.Value.m_name, counter.Value.m_type, counter.Value.m_value)));
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            EnvironmentManager.Instance.Log(true, "IVA_MAD_worker", "Error while sending a counter event: " + ex.Message, null);
                         }
                     }
                 }
@@ -474,7 +481,7 @@ namespace IVA_MAD_Plugin
                     analyticsObject.Motion.Speed = vcdObject.m_speed;
                     // A speed of exactly 0 is marked "not valid" instead of a unit.
                     if (analyticsObject.Motion.Speed != 0)
-                        analyticsObject.Motion.SpeedUnit = "m//s";
+                        analyticsObject.Motion.SpeedUnit = "m/s";
                     else
                         analyticsObject.Motion.SpeedUnit = "not valid";
                 }

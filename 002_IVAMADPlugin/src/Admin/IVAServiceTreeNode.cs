@@ -18,9 +18,7 @@ namespace IVA_MAD_Plugin.Admin
 
         public override string ToString()
         {
-            // The name is used as a format string, so a name containing braces would make
-            // string.Format throw.
-            return string.Format(this.Item.Name);
+            return this.Item.Name;
         }
 
     }

@@ -511,9 +511,9 @@ namespace IVA_MAD_Plugin.Admin
                     bool alreadyAdded = false;
                     foreach (TreeNode node1 in treeViewSelected.Nodes)
                     {
-                        // Duplicates are found by Item reference from the Tag, not by FQID. The
-                        // same device from another Item instance can therefore be added twice.
-                        if (node1.Tag == node.Tag)
+                        // Duplicates are found by FQID, so the same device from another Item
+                        // instance is not added twice.
+                        if (((Item)node1.Tag).FQID.Equals(item.FQID))
                         {
                             alreadyAdded = true;
                             break;

@@ -59,7 +59,7 @@ namespace IVA_MAD_Plugin.Admin
                 // 2 seconds.
                 _updateTimer.Interval = 2000;
                 using (NamedPipeClientStream pipeClient = new NamedPipeClientStream(".",
-                    CommonStrings.NamedPipeName, PipeDirection.In))
+                    CommonStrings.NamedPipeName, PipeDirection.In, PipeOptions.Asynchronous))
                 {
                     // The counter advances on every poll so the status text changes visibly even
                     // when its meaning stays the same.
@@ -94,7 +94,10 @@ namespace IVA_MAD_Plugin.Admin
                     {
                         // Display the read text to the console
                         string temp;
-                        if ((temp = sr.ReadLine()) != null)
+                        // The line is awaited for 500 milliseconds at most, so a service that
+                        // sends nothing cannot block the user interface.
+                        var read = sr.ReadLineAsync();
+                        if (read.Wait(500) && (temp = read.Result) != null)
                         {
                             // Cycling through 1 to 3 dots shows each successful read; the counter
                             // also moves on failed connects, so the sequence can skip.
@@ -105,6 +108,14 @@ namespace IVA_MAD_Plugin.Admin
                                 _statusLable.Text = "Connected..  ";
                             else
                                 _statusLable.Text = "Connected... ";
+                        }
+                        else
+                        {
+                            // No status line is shown like a service that is not running.
+                            _statusLable.Text = "Service not running.";
+                            _pictureBoxStatus.Image = Resources.icon_video_IVA_LowRes_11838_red16;
+                            _statusTreeView.Nodes.Clear();
+                            return;
                         }
 
                         _pictureBoxStatus.Image = Resources.icon_video_IVA_LowRes_11838_green16;
@@ -201,6 +212,9 @@ namespace IVA_MAD_Plugin.Admin
             {
                 components.Dispose();
             }
+            // The poll timer is not in components, so it is stopped and released here.
+            if (disposing)
+                _updateTimer.Dispose();
             base.Dispose(disposing);
         }
 

@@ -61,8 +61,17 @@ namespace IVA_MAD_Plugin.Background
             // The loop sees the stop flag within one sleep of about 3 seconds, so Join can block
             // that long.
             _stop = true;
-            _thread.Join();
-            _serviceProcess.Kill();
+            // Run clears _thread when it ends, so it may already be null here.
+            _thread?.Join();
+            try
+            {
+                _serviceProcess.Kill();
+            }
+            catch (InvalidOperationException)
+            {
+                // The service was never started, or it has exited and been released.
+            }
+            _serviceProcess.Dispose();
         }
 
         /// <summary>
@@ -124,8 +133,9 @@ namespace IVA_MAD_Plugin.Background
                     _serviceProcess.StartInfo.CreateNoWindow = true;
                     // The service is started with the "deamon" argument exactly as spelled here.
                     _serviceProcess.StartInfo.Arguments = "deamon";
-                    // This handler is attached again on every spawn, so after several restarts one
-                    // exit is logged more than once.
+                    // The handler is detached first, so each exit is logged once after any number of
+                    // restarts.
+                    _serviceProcess.Exited -= _serviceProcess_Exited;
                     _serviceProcess.Exited += _serviceProcess_Exited;
                     try
                     {
@@ -144,8 +154,7 @@ namespace IVA_MAD_Plugin.Background
                 }
             }
             EnvironmentManager.Instance.Log(false, Name, "Now stopping...", null);
-            // Close reads _thread after Join returns, so clearing it here can make that read fail
-            // if the thread ends first.
+            // This clears the field for a later start.
             _thread = null;
         }
 
