@@ -54,6 +54,15 @@ namespace IVA_MAD.Tests
             PollTimer(overview).Stop();
         }
 
+        /// <summary>
+        /// Ends the service process that the background plugin started, as a crash would.
+        /// </summary>
+        private static void KillService(IVA_MAD_PluginBackgroundPlugin background)
+        {
+            ((Process)typeof(IVA_MAD_PluginBackgroundPlugin).GetField("_serviceProcess", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(background)).Kill();
+        }
+
         [Fact]
         public void InitGivesTheKindNodeWithItsManagerAndTheBackgroundPlugin()
         {
@@ -83,8 +92,7 @@ namespace IVA_MAD.Tests
                 try
                 {
                     Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() != null, 20));
-                    ((Process)typeof(IVA_MAD_PluginBackgroundPlugin).GetField("_serviceProcess", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .GetValue(background)).Kill();
+                    KillService(background);
                     Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() == null, 10));
                     Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() != null, 20));
                 }
@@ -96,8 +104,7 @@ namespace IVA_MAD.Tests
 
                 background.Init();
                 Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() != null, 20));
-                ((Process)typeof(IVA_MAD_PluginBackgroundPlugin).GetField("_serviceProcess", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .GetValue(background)).Kill();
+                KillService(background);
                 Assert.True(TestSite.WaitFor(() => ServiceTests.ReadStatus() == null, 10));
                 background.Close();
             }
