@@ -245,7 +245,7 @@ namespace IVA_MAD.Tests
             try
             {
                 Assert.True(TestSite.WaitFor(() => status.Text.StartsWith("Service not running")));
-                var service = new CommunictionThred();
+                var service = new CommunicationThread();
                 service.Start();
                 service.setMessage("\tEntrance<>3<>True\tParking<>0<>False");
                 try

@@ -224,7 +224,7 @@ namespace IVA_MAD.Tests
                     Assert.Equal(0, config.ImageIndex);
                     site.Send("parking", "counter|1|Out|people|1");
                     Assert.True(TestSite.WaitFor(() => config.Nodes[1].ImageIndex == 1 && config.ImageIndex == 1));
-                    var picture = TestSite.Find<PictureBox>(main, "pictureBox1");
+                    var picture = TestSite.Find<PictureBox>(main, "_pictureBoxKeepAlive");
                     Color first = ((Bitmap)picture.Image).GetPixel(20, 20);
                     Assert.True(TestSite.WaitFor(() => ((Bitmap)picture.Image).GetPixel(20, 20) != first));
                 });
@@ -282,7 +282,7 @@ namespace IVA_MAD.Tests
             {
                 Environment.SetEnvironmentVariable("ProgramW6432", Path.GetTempPath());
                 WithServiceMain((main, tree) =>
-                    Assert.True(ShowsModalForm(() => TestSite.Find<Button>(main, "button1").PerformClick())));
+                    Assert.True(ShowsModalForm(() => TestSite.Find<Button>(main, "_buttonOpenSourceLicenses").PerformClick())));
                 Environment.SetEnvironmentVariable("ProgramW6432", null);
             }
         }

@@ -120,7 +120,7 @@ namespace IVA_MAD_Plugin
         /// Logging is on only when the debug folder exists. The listener moves to a new file when
         /// the date changes. logFileName is carried by ref so each caller's last file name is kept.
         /// </summary>
-        static void SendLog(bool isError, string message, ref string _logfileName)
+        static void SendLog(bool isError, string message, ref string logFileName)
         {
             string path = @"c:\DebugIxdalinAnalyticService";
             if (!Directory.Exists(path))
@@ -128,14 +128,14 @@ namespace IVA_MAD_Plugin
                 return;
             }
             Trace.AutoFlush = true;
-            if (_logfileName != LogFileName())
+            if (logFileName != LogFileName())
             {
-                _logfileName = LogFileName();
+                logFileName = LogFileName();
                 // Closing and clearing the listeners drops the previous day's writer so only one
                 // file gets each message.
                 Trace.Close();
                 Trace.Listeners.Clear();
-                Trace.Listeners.Add(new TextWriterTraceListener(path + @"\" + _logfileName));
+                Trace.Listeners.Add(new TextWriterTraceListener(path + @"\" + logFileName));
             }
             if (isError)
             {
@@ -175,18 +175,18 @@ namespace IVA_MAD_Plugin
 
         void ShowOverview(object sender, EventArgs e)
         {
-            Form _form = Tag as Form;// type form
-            _form.Show();
+            Form form = Tag as Form;
+            form.Show();
         }
 
         void Exit(object sender, EventArgs e)
         {
             // Hide tray icon, otherwise it will remain shown until user mouses over it
             trayIcon.Visible = false;
-            ServiceMain _main = Tag as ServiceMain;// type form
+            ServiceMain serviceMain = Tag as ServiceMain;
             // Cleanup must run before Exit because closing the application this way does not raise
             // FormClosed on a form that was never shown.
-            _main.Cleanup();
+            serviceMain.Cleanup();
             Application.Exit();
         }
     }

@@ -29,10 +29,10 @@ namespace IVA_MAD_Plugin
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ServiceMain));
             this._buttonInjectEvent = new System.Windows.Forms.Button();
             this.treeViewSelected = new System.Windows.Forms.TreeView();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this._pictureBoxKeepAlive = new System.Windows.Forms.PictureBox();
             this._updateTimer = new System.Windows.Forms.Timer(this.components);
-            this.button1 = new System.Windows.Forms.Button();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            this._buttonOpenSourceLicenses = new System.Windows.Forms.Button();
+            ((System.ComponentModel.ISupportInitialize)(this._pictureBoxKeepAlive)).BeginInit();
             this.SuspendLayout();
             // 
             // _buttonInjectEvent
@@ -58,52 +58,52 @@ namespace IVA_MAD_Plugin
             this.treeViewSelected.Size = new System.Drawing.Size(457, 323);
             this.treeViewSelected.TabIndex = 2;
             // 
-            // pictureBox1
+            // _pictureBoxKeepAlive
             // 
-            this.pictureBox1.Image = global::IVA_MAD_Plugin.Properties.Resources.icon_video_IVA_LowRes_11838;
-            this.pictureBox1.Location = new System.Drawing.Point(442, 12);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(55, 55);
-            this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox1.TabIndex = 3;
-            this.pictureBox1.TabStop = false;
+            this._pictureBoxKeepAlive.Image = global::IVA_MAD_Plugin.Properties.Resources.icon_video_IVA_LowRes_11838;
+            this._pictureBoxKeepAlive.Location = new System.Drawing.Point(442, 12);
+            this._pictureBoxKeepAlive.Name = "_pictureBoxKeepAlive";
+            this._pictureBoxKeepAlive.Size = new System.Drawing.Size(55, 55);
+            this._pictureBoxKeepAlive.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this._pictureBoxKeepAlive.TabIndex = 3;
+            this._pictureBoxKeepAlive.TabStop = false;
             // 
             // _updateTimer
             // 
-            this._updateTimer.Tick += new System.EventHandler(this.timer1_Tick);
+            this._updateTimer.Tick += new System.EventHandler(this._updateTimer_Tick);
             // 
-            // button1
+            // _buttonOpenSourceLicenses
             // 
-            this.button1.Location = new System.Drawing.Point(369, 452);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(127, 22);
-            this.button1.TabIndex = 4;
-            this.button1.Text = "Open Source Licenses";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this._buttonOpenSourceLicenses.Location = new System.Drawing.Point(369, 452);
+            this._buttonOpenSourceLicenses.Name = "_buttonOpenSourceLicenses";
+            this._buttonOpenSourceLicenses.Size = new System.Drawing.Size(127, 22);
+            this._buttonOpenSourceLicenses.TabIndex = 4;
+            this._buttonOpenSourceLicenses.Text = "Open Source Licenses";
+            this._buttonOpenSourceLicenses.UseVisualStyleBackColor = true;
+            this._buttonOpenSourceLicenses.Click += new System.EventHandler(this._buttonOpenSourceLicenses_Click);
             // 
             // ServiceMain
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(539, 483);
-            this.Controls.Add(this.button1);
-            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this._buttonOpenSourceLicenses);
+            this.Controls.Add(this._pictureBoxKeepAlive);
             this.Controls.Add(this.treeViewSelected);
             this.Controls.Add(this._buttonInjectEvent);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "ServiceMain";
             this.Text = "Ixdalin Analytics Service";
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.ServiceMain_FormClosed);
+            ((System.ComponentModel.ISupportInitialize)(this._pictureBoxKeepAlive)).EndInit();
             this.ResumeLayout(false);
 
         }
 
         private System.Windows.Forms.Button _buttonInjectEvent;
         private System.Windows.Forms.TreeView treeViewSelected;
-        private System.Windows.Forms.PictureBox pictureBox1;
+        private System.Windows.Forms.PictureBox _pictureBoxKeepAlive;
         private System.Windows.Forms.Timer _updateTimer;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button _buttonOpenSourceLicenses;
     }
 }

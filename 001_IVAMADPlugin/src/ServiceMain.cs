@@ -26,7 +26,7 @@ namespace IVA_MAD_Plugin
         private bool _stop;
         private System.Threading.Thread _thread;
         /// <summary>
-        /// Keyed by configuration item name followed by the camera FQID text. timer1_Tick rebuilds
+        /// Keyed by configuration item name followed by the camera FQID text. _updateTimer_Tick rebuilds
         /// the same key from the config node's Text, so a config node's text must stay equal to the
         /// item name.
         /// </summary>
@@ -44,7 +44,7 @@ namespace IVA_MAD_Plugin
         /// </summary>
         Dictionary<string, bool> _statusUpdates;
         int _keepAlive;
-        CommunictionThred _communicationThread;
+        CommunicationThread _communicationThread;
 
         /// <summary>
         /// The text is fixed when the node is built, so a later change to EventCount does not show
@@ -53,14 +53,14 @@ namespace IVA_MAD_Plugin
         internal class IVACameraTreeNode : TreeNode
         {
             /// <summary />
-            internal IVACameraTreeNode(string item)
+            internal IVACameraTreeNode(string cameraName)
             {
-                Item = item;
+                CameraName = cameraName;
                 this.Text = this.ToString();
             }
 
             /// <summary />
-            internal string Item { get; private set; }
+            internal string CameraName { get; private set; }
 
             /// <summary />
             internal long EventCount { get; private set; }
@@ -68,8 +68,8 @@ namespace IVA_MAD_Plugin
             /// <summary />
             public override string ToString()
             {
-                // Pads the count to six characters, so 42 with item "Cam1" reads as "    42:Cam1".
-                return string.Format("{0,6}:{1}", EventCount, Item);
+                // Pads the count to six characters, so 42 with camera "Cam1" reads as "    42:Cam1".
+                return string.Format("{0,6}:{1}", EventCount, CameraName);
             }
         }
 
@@ -88,7 +88,7 @@ namespace IVA_MAD_Plugin
             _imageListTree.Images.Add(Properties.Resources.icon_video_IVA_LowRes_11838_green16);
             _imageListKeepAlive = new ImageList();
             // Sized to the picture box, so the heartbeat frames fill it without a second resize.
-            _imageListKeepAlive.ImageSize = pictureBox1.Size;
+            _imageListKeepAlive.ImageSize = _pictureBoxKeepAlive.Size;
 
             _imageListKeepAlive.Images.Add(Properties.Resources.icon_video_IVA_LowRes_11838);
             _imageListKeepAlive.Images.Add(Properties.Resources.icon_video_IVA_LowRes_11838_dark);
@@ -106,7 +106,7 @@ namespace IVA_MAD_Plugin
             _lock = new Mutex();
 
             // Started before the workers exist. The timer later hands it the status bundle.
-            _communicationThread = new CommunictionThred();
+            _communicationThread = new CommunicationThread();
             _communicationThread.Start();
 
             var configurations = VideoOS.Platform.Configuration.Instance.GetItemConfigurations(IVA_MAD_PluginDefinition.IVA_MAD_PluginPluginId,
@@ -201,9 +201,9 @@ namespace IVA_MAD_Plugin
 
                     // This throws if SelectedDevices is not well-formed XML, and nothing here
                     // catches it.
-                    var x = new System.Xml.XmlDocument();
-                    x.InnerXml = selectedDevices;
-                    var devices = x.SelectSingleNode("SelectedDevices");
+                    var doc = new System.Xml.XmlDocument();
+                    doc.InnerXml = selectedDevices;
+                    var devices = doc.SelectSingleNode("SelectedDevices");
 
                     foreach (System.Xml.XmlNode device in devices.SelectNodes("Item"))
                     {
@@ -275,7 +275,7 @@ namespace IVA_MAD_Plugin
             while (!_stop)
             {
                 count++;
-                pictureBox1.Image = _imageListKeepAlive.Images[count % 2];
+                _pictureBoxKeepAlive.Image = _imageListKeepAlive.Images[count % 2];
                 // The count is checked outside the lock, so an update that arrives just after the
                 // check waits for the next pass.
                 if (_statusUpdates.Count > 0)
@@ -312,7 +312,7 @@ namespace IVA_MAD_Plugin
             _thread = null;
         }
 
-        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        private void ServiceMain_FormClosed(object sender, FormClosedEventArgs e)
         {
             this.Cleanup();
         }
@@ -324,8 +324,7 @@ namespace IVA_MAD_Plugin
         public void Cleanup()
         {
             _communicationThread.Stop();
-            var workerThreadKeys = _workerThreads.Keys;
-            foreach (string key in workerThreadKeys)
+            foreach (string key in _workerThreads.Keys)
             {
                 _workerThreads[key].close();
             }
@@ -356,10 +355,10 @@ namespace IVA_MAD_Plugin
         /// Builds one bundle from all workers each tick and sets each camera icon from isAlive. The
         /// config icon is green unless one of its cameras is not alive.
         /// </summary>
-        private void timer1_Tick(object sender, EventArgs e)
+        private void _updateTimer_Tick(object sender, EventArgs e)
         {
             _keepAlive++;
-            pictureBox1.Image = _imageListKeepAlive.Images[_keepAlive % 2];
+            _pictureBoxKeepAlive.Image = _imageListKeepAlive.Images[_keepAlive % 2];
             string bundle = "";
             foreach (TreeNode configNode in treeViewSelected.Nodes)
             {
@@ -402,7 +401,7 @@ namespace IVA_MAD_Plugin
             _communicationThread.setMessage(bundle);
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void _buttonOpenSourceLicenses_Click(object sender, EventArgs e)
         {
             string path = System.Environment.ExpandEnvironmentVariables("%ProgramW6432%");
             string debugPath = path + @"\Milestone\MIPSDK\Bin\3rd_party_software_terms_and_conditions.txt";
@@ -447,19 +446,17 @@ namespace IVA_MAD_Plugin
                 System.Windows.Forms.MessageBox.Show("Please select an valid event source first...");
                 return null;
             }
-            VideoOS.Platform.Data.EventSource source = new VideoOS.Platform.Data.EventSource();
-            source.FQID = selectedItem.FQID;
-            source.Name = selectedItem.Name;
-            VideoOS.Platform.Data.EventSource eventSource = source;
+            VideoOS.Platform.Data.EventSource eventSource = new VideoOS.Platform.Data.EventSource();
+            eventSource.FQID = selectedItem.FQID;
+            eventSource.Name = selectedItem.Name;
 
-            VideoOS.Platform.Data.EventHeader evHeader = new VideoOS.Platform.Data.EventHeader();
-            evHeader.ID = Guid.NewGuid();
-            evHeader.Timestamp = DateTime.Now;
-            evHeader.Message = IVA_MAD_PluginDefinition.EventMessageAnalyticsAlarm;
-            evHeader.Source = eventSource;
-            evHeader.CustomTag = "IxdalinAnalyticsService";
-            evHeader.Class = "Analytics";
-            EventHeader eventHeader = evHeader;
+            VideoOS.Platform.Data.EventHeader eventHeader = new VideoOS.Platform.Data.EventHeader();
+            eventHeader.ID = Guid.NewGuid();
+            eventHeader.Timestamp = DateTime.Now;
+            eventHeader.Message = IVA_MAD_PluginDefinition.EventMessageAnalyticsAlarm;
+            eventHeader.Source = eventSource;
+            eventHeader.CustomTag = "IxdalinAnalyticsService";
+            eventHeader.Class = "Analytics";
 
             VideoOS.Platform.Data.AnalyticsEvent analyticsEvent = new AnalyticsEvent();
             analyticsEvent.EventHeader = eventHeader;

@@ -307,12 +307,12 @@ namespace IVA_MAD_Plugin.Admin
         /// </summary>
         internal class IVACameraTreeNode : TreeNode
         {
-            internal string Item { get; private set; }
+            internal string CameraName { get; private set; }
             internal long EventCount { get; private set; }
 
-            internal IVACameraTreeNode(string item, int nofEvents)
+            internal IVACameraTreeNode(string cameraName, int nofEvents)
             {
-                this.Item = item;
+                this.CameraName = cameraName;
                 EventCount = nofEvents;
                 this.Text = this.ToString();
             }
@@ -320,7 +320,7 @@ namespace IVA_MAD_Plugin.Admin
             public override string ToString()
             {
                 // For example, 42 events on "Cam1" shows as "    42: Cam1".
-                return string.Format("{0,6}: {1}", EventCount, this.Item);
+                return string.Format("{0,6}: {1}", EventCount, this.CameraName);
             }
 
         }                           

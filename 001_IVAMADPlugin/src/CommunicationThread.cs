@@ -11,7 +11,7 @@ namespace IxdalinAnalyticsServiceService
     /// connects gets one line, the keep-alive marker followed by the last message set, and then the
     /// connection is closed.
     /// </summary>
-    public class CommunictionThred
+    public class CommunicationThread
     {
         private Thread _thread;
         private readonly ManualResetEvent _stop = new ManualResetEvent(false);
