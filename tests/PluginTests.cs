@@ -22,7 +22,7 @@ using Xunit;
 namespace IVA_MAD.Tests
 {
     /// <summary>
-    /// The plugin's classes as the host joins them (P1-P7).
+    /// The plugin's classes as the host joins them.
     /// </summary>
     public class PluginTests
     {
@@ -158,13 +158,13 @@ namespace IVA_MAD.Tests
                 nodeClick.Invoke(control, new object[] { available, new TreeNodeMouseClickEventArgs(folder, MouseButtons.Left, 1, 0, 0) });
                 TestSite.Find<Button>(control, "buttonAdd").PerformClick();
                 Assert.Equal(new[] { "Ixdalin Entrance", Parking }, Texts(selected.Nodes));
-                TestSite.Find<Button>(control, "button1").PerformClick();
+                TestSite.Find<Button>(control, "_buttonCloseMessage").PerformClick();
 
                 selected.SelectedNode = selected.Nodes[0];
                 TestSite.Find<Button>(control, "_removeAll").PerformClick();
                 Assert.Empty(selected.Nodes);
                 Assert.True(notice.Visible);
-                TestSite.Find<Button>(control, "button1").PerformClick();
+                TestSite.Find<Button>(control, "_buttonCloseMessage").PerformClick();
                 Assert.False(notice.Visible);
 
                 available.SelectedNode = folder.Nodes[1];
@@ -239,7 +239,7 @@ namespace IVA_MAD.Tests
         public void OverviewShowsTheServiceStatusAndTheCamerasItPublishes()
         {
             var overview = new IVA_MAD__PluginOverviewHelp();
-            var status = TestSite.Find<Label>(overview, "_statusLable");
+            var status = TestSite.Find<Label>(overview, "_statusLabel");
             var tree = TestSite.Find<TreeView>(overview, "_statusTreeView");
             var picture = TestSite.Find<PictureBox>(overview, "_pictureBoxStatus");
             try
@@ -296,10 +296,10 @@ namespace IVA_MAD.Tests
             var tree = TestSite.Find<TreeView>(overview, "_statusTreeView");
             try
             {
-                Assert.True(TestSite.WaitFor(() => TestSite.Find<Label>(overview, "_statusLable").Text.StartsWith("Connected")));
+                Assert.True(TestSite.WaitFor(() => TestSite.Find<Label>(overview, "_statusLabel").Text.StartsWith("Connected")));
                 Assert.Equal(new[] { "Faulty", "OK" }, Texts(tree.Nodes));
                 Assert.All(tree.Nodes.Cast<TreeNode>(), node => Assert.Empty(node.Nodes));
-                Assert.True(TestSite.WaitFor(() => TestSite.Find<Label>(overview, "_statusLable").Text.StartsWith("Service not running"), 4));
+                Assert.True(TestSite.WaitFor(() => TestSite.Find<Label>(overview, "_statusLabel").Text.StartsWith("Service not running"), 4));
                 Assert.Empty(tree.Nodes);
             }
             finally

@@ -14,7 +14,7 @@ using Xunit;
 namespace IVA_MAD.Tests
 {
     /// <summary>
-    /// The service as Main, the tray context and ServiceMain join its parts (S1-S4, S8-S10).
+    /// The service as Main, the tray context and ServiceMain join its parts.
     /// </summary>
     public class ServiceTests
     {

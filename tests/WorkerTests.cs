@@ -11,7 +11,7 @@ using Xunit;
 namespace IVA_MAD.Tests
 {
     /// <summary>
-    /// IVA_workerThreadMilestone on packets written to a camera's stream file (S5-S7).
+    /// IVA_workerThreadMilestone on packets written to a camera's stream file.
     /// </summary>
     public class WorkerTests
     {

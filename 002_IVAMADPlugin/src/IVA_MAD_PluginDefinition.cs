@@ -29,7 +29,7 @@ namespace IVA_MAD_Plugin
         /// </summary>
         private List<BackgroundPlugin> _backgroundPlugins = new List<BackgroundPlugin>();
 
-        // Note: _itemNodes, _messageIdStrings, _securityActions and _treeNodeInofUserControl
+        // Note: _itemNodes, _messageIdStrings, _securityActions and _treeNodeInfoUserControl
         // could have been declared static since they do not depend on the plug-in instance.
         // If you have several kinds of plug-ins in the same assembly, you must move them to the
         // kind specific class in order to not share them - since this class will only be instanced
@@ -41,7 +41,7 @@ namespace IVA_MAD_Plugin
         /// </summary>
         private List<string> _messageIdStrings = new List<string>();
         private List<SecurityAction> _securityActions = new List<SecurityAction>();
-        private UserControl _treeNodeInofUserControl;
+        private UserControl _treeNodeInfoUserControl;
         private static Image _treeNodeImage;
         private static Image _topTreeNodeImage;
 
@@ -267,8 +267,8 @@ namespace IVA_MAD_Plugin
         public override UserControl GenerateUserControl()
         {
             // A new overview panel is created on every call; the field keeps only the latest one.
-            _treeNodeInofUserControl = new IVA_MAD__PluginOverviewHelp();
-            return _treeNodeInofUserControl;
+            _treeNodeInfoUserControl = new IVA_MAD__PluginOverviewHelp();
+            return _treeNodeInfoUserControl;
         }
 
         /// <summary>

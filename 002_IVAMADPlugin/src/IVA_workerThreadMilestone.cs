@@ -12,7 +12,7 @@ namespace IVA_MAD_Plugin
     // Worker class for the milestone event stream
     public class IVA_workerThreadMilestone : IIVA_workerThread
     {
-        private Item _selectItem1;
+        private Item _cameraItem;
         private MetadataLiveSource _metadataLiveSource;
         private long _count;
         private Timer _heartbeatTimer;
@@ -95,12 +95,11 @@ namespace IVA_MAD_Plugin
             bool related = false;
 
             // Only the first related metadata item is used.
-            List<Item> t2 = liveSource.GetRelated();
-            foreach (Item ir in t2)
+            foreach (Item relatedItem in liveSource.GetRelated())
             {
-                if (ir.FQID.Kind == Kind.Metadata)
+                if (relatedItem.FQID.Kind == Kind.Metadata)
                 {
-                    _metadataLiveSource = new MetadataLiveSource(ir);
+                    _metadataLiveSource = new MetadataLiveSource(relatedItem);
                     related = true;
                     break;
                 }
@@ -108,7 +107,7 @@ namespace IVA_MAD_Plugin
             if (related == false)
                 return false;
 
-            _selectItem1 = liveSource;
+            _cameraItem = liveSource;
 
             if (_vcdDecoder != null)
             {
@@ -408,9 +407,7 @@ namespace IVA_MAD_Plugin
             if (vcdObject != null)
             {
                 analyticsObject.Description = vcdObject.m_class;
-                var points = vcdObject.getShape() as List<KeyValuePair<double, double>>;
-                // getShape must return a List of coordinate pairs; another type makes points null
-                // and the Count check throws.
+                var points = vcdObject.getShape();
                 if (points.Count > 0)
                 {
                     // rendering a dual line base rectangle for the new metadata renderer filter
@@ -441,7 +438,7 @@ namespace IVA_MAD_Plugin
 
                 }
 
-                var traj = vcdObject.getTrajectory() as List<KeyValuePair<double, double>>;
+                var traj = vcdObject.getTrajectory();
                 if (traj.Count > 0)
                 {
                     // rendering a dual line base rectangle for the new metadata renderer filter

@@ -134,7 +134,7 @@ namespace IVA_MAD_Plugin.Admin
             {
                 // This assumes a detail control exists; if ReleaseUserControl has already run,
                 // _userControl is null and this line throws.
-                CurrentItem.Name = _userControl.IVAServicelName;
+                CurrentItem.Name = _userControl.IVAServiceName;
 
                 //save selected devices
                 if (_userControl.ItemsSelected != null)
@@ -213,23 +213,20 @@ namespace IVA_MAD_Plugin.Admin
         public override List<Item> GetItems()
         {
             /// Retrieves all items on the corerct level (Root level)
-            List<Item> list = Configuration.Instance.GetItemConfigurations(IVA_MAD_PluginDefinition.IVA_MAD_PluginPluginId, null, _kind);
-            return list;
+            return Configuration.Instance.GetItemConfigurations(IVA_MAD_PluginDefinition.IVA_MAD_PluginPluginId, null, _kind);
         }
 
         public override List<Item> GetItems(Item parentItem)
         {
             // Retrieve all child items for the given parentItem.
-            List<Item> list = Configuration.Instance.GetItemConfigurations(IVA_MAD_PluginDefinition.IVA_MAD_PluginPluginId, parentItem, _kind);
-            return list;
+            return Configuration.Instance.GetItemConfigurations(IVA_MAD_PluginDefinition.IVA_MAD_PluginPluginId, parentItem, _kind);
         }
 
         public override Item GetItem(FQID fqid)
         {
             // The lookup uses only the ObjectId of the FQID together with this manager's kind; the
             // other FQID fields are not used.
-            Item item = Configuration.Instance.GetItemConfiguration(IVA_MAD_PluginDefinition.IVA_MAD_PluginPluginId, _kind, fqid.ObjectId);
-            return item;
+            return Configuration.Instance.GetItemConfiguration(IVA_MAD_PluginDefinition.IVA_MAD_PluginPluginId, _kind, fqid.ObjectId);
         }
 
         public override Collection<EventGroup> GetKnownEventGroups(System.Globalization.CultureInfo culture)

@@ -41,7 +41,7 @@ namespace IVA_MAD_Plugin.Admin
         private CheckBox _checkBoxRuleEvents;
         private CheckBox _checkBoxCounter;
         private GroupBox _messageGroupBox;
-        private Button button1;
+        private Button _buttonCloseMessage;
         private Label label4;
         private Button _addAll;
         private Button _removeAll;
@@ -166,7 +166,6 @@ namespace IVA_MAD_Plugin.Admin
                     // while it is parsed.
                     doc.XmlResolver = null;
                     doc.InnerXml = selectedDevicesString;
-                    List<IVAServiceTreeNode> list = new List<IVAServiceTreeNode>();
                     // The stored string must have a root element named SelectedDevices. Each Item
                     // element under it must hold an FQID element.
                     XmlNode devicesRootNode = doc.SelectSingleNode("SelectedDevices");
@@ -181,15 +180,14 @@ namespace IVA_MAD_Plugin.Admin
                         // are not written back until the selection is saved again.
                         if (item != null)
                         {
-                            list.Add(new IVAServiceTreeNode(item));
-                            IVAServiceTreeNode itemNode2 = new IVAServiceTreeNode(item);
+                            IVAServiceTreeNode selectedNode = new IVAServiceTreeNode(item);
                             // _selectedItems is keyed by FQID. It must stay in step with the nodes
                             // in treeViewSelected.
-                            _selectedItems[item.FQID] = itemNode2;
+                            _selectedItems[item.FQID] = selectedNode;
 
-                            itemNode2.Tag = item;
-                            itemNode2.ImageIndex = itemNode2.SelectedImageIndex = (int)_itemTypeToIx[item.FQID.Kind];
-                            treeViewSelected.Nodes.Add(itemNode2);
+                            selectedNode.Tag = item;
+                            selectedNode.ImageIndex = selectedNode.SelectedImageIndex = (int)_itemTypeToIx[item.FQID.Kind];
+                            treeViewSelected.Nodes.Add(selectedNode);
                         }
                     }
                 }
@@ -248,7 +246,7 @@ namespace IVA_MAD_Plugin.Admin
             textBoxName.Text = "";
         }
 
-        internal string IVAServicelName
+        internal string IVAServiceName
         {
             get { return textBoxName.Text; }
             set { textBoxName.Text = value; }
@@ -395,8 +393,6 @@ namespace IVA_MAD_Plugin.Admin
 
                             if (!isFolder)
                             {
-                                var address = "";
-                                child.Properties.TryGetValue("Address", out address);
                                 string productId;
                                 // Only cameras whose ProductID starts with "Ixdalin" are listed.
                                 // Cameras without a ProductID are hidden.
@@ -503,7 +499,6 @@ namespace IVA_MAD_Plugin.Admin
 
                     if (item.FQID.FolderType != FolderType.No)
                     {
-                        childItemNode = null;
                         addChildren(node);
                         continue;
                     }
@@ -561,9 +556,6 @@ namespace IVA_MAD_Plugin.Admin
         {
             if (treeViewSelected.SelectedNode != null)
             {
-                // Every node in treeViewSelected is created as an IVAServiceTreeNode, so this cast
-                // relies on that.
-                IVAServiceTreeNode itemNode = (IVAServiceTreeNode)treeViewSelected.SelectedNode;
                 Item item = (Item)treeViewSelected.SelectedNode.Tag;
                 if (item != null && _selectedItems[item.FQID] != null)
                 {
@@ -598,7 +590,7 @@ namespace IVA_MAD_Plugin.Admin
             OnUserChangeInternal(null, null);
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void _buttonCloseMessage_Click(object sender, EventArgs e)
         {
             _messageGroupBox.Visible = false;
         }
@@ -637,7 +629,7 @@ namespace IVA_MAD_Plugin.Admin
             OnUserChangeInternal(null, null);
         }
 
-        private void numericUpDown1_ValueChanged(object sender, EventArgs e)
+        private void _numericUpDownCounterSampleValue_ValueChanged(object sender, EventArgs e)
         {
             // The control limits the value to whole steps from 5 to 3600, so the cast to uint
             // never loses a sign. For example, 3600 stays 3600.
@@ -680,7 +672,7 @@ namespace IVA_MAD_Plugin.Admin
             this._checkBoxRuleEvents = new System.Windows.Forms.CheckBox();
             this._checkBoxCounter = new System.Windows.Forms.CheckBox();
             this._messageGroupBox = new System.Windows.Forms.GroupBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this._buttonCloseMessage = new System.Windows.Forms.Button();
             this.label4 = new System.Windows.Forms.Label();
             this.buttonRemove = new System.Windows.Forms.Button();
             this.buttonAdd = new System.Windows.Forms.Button();
@@ -808,7 +800,7 @@ namespace IVA_MAD_Plugin.Admin
             0,
             0,
             0});
-            this._numericUpDownCounterSampleValue.ValueChanged += new System.EventHandler(this.numericUpDown1_ValueChanged);
+            this._numericUpDownCounterSampleValue.ValueChanged += new System.EventHandler(this._numericUpDownCounterSampleValue_ValueChanged);
             // 
             // _radioButtonSpecificEvents
             // 
@@ -859,7 +851,7 @@ namespace IVA_MAD_Plugin.Admin
             // 
             // _messageGroupBox
             // 
-            this._messageGroupBox.Controls.Add(this.button1);
+            this._messageGroupBox.Controls.Add(this._buttonCloseMessage);
             this._messageGroupBox.Controls.Add(this.label4);
             this._messageGroupBox.Location = new System.Drawing.Point(55, 626);
             this._messageGroupBox.Name = "_messageGroupBox";
@@ -869,16 +861,16 @@ namespace IVA_MAD_Plugin.Admin
             this._messageGroupBox.Text = "Information";
             this._messageGroupBox.Visible = false;
             // 
-            // button1
+            // _buttonCloseMessage
             // 
-            this.button1.BackgroundImage = global::IVA_MAD_Plugin.Properties.Resources.icon_x;
-            this.button1.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Zoom;
-            this.button1.Location = new System.Drawing.Point(590, 16);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(25, 25);
-            this.button1.TabIndex = 1;
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this._buttonCloseMessage.BackgroundImage = global::IVA_MAD_Plugin.Properties.Resources.icon_x;
+            this._buttonCloseMessage.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Zoom;
+            this._buttonCloseMessage.Location = new System.Drawing.Point(590, 16);
+            this._buttonCloseMessage.Name = "_buttonCloseMessage";
+            this._buttonCloseMessage.Size = new System.Drawing.Size(25, 25);
+            this._buttonCloseMessage.TabIndex = 1;
+            this._buttonCloseMessage.UseVisualStyleBackColor = true;
+            this._buttonCloseMessage.Click += new System.EventHandler(this._buttonCloseMessage_Click);
             // 
             // label4
             // 

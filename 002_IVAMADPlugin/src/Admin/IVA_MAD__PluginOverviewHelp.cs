@@ -19,7 +19,7 @@ namespace IVA_MAD_Plugin.Admin
     {
         private int _counter = 0;
         private System.ComponentModel.IContainer components = null;
-        private Label _statusLable;
+        private Label _statusLabel;
         private PictureBox _pictureBoxStatus;
         private TreeView _statusTreeView;
         private TextBox _debugBox;
@@ -70,14 +70,14 @@ namespace IVA_MAD_Plugin.Admin
                         // Wait for 500 milliseconds for the connect to occur
                         pipeClient.Connect(500);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // Alternating the punctuation on each failed poll shows the panel is still
                         // polling while the service is down.
                         if (_counter % 2 == 1)
-                            _statusLable.Text = "Service not running.";
+                            _statusLabel.Text = "Service not running.";
                         else
-                            _statusLable.Text = "Service not running!";
+                            _statusLabel.Text = "Service not running!";
 
                         _pictureBoxStatus.Image = Resources.icon_video_IVA_LowRes_11838_red16;
                         _statusTreeView.Nodes.Clear();
@@ -93,26 +93,26 @@ namespace IVA_MAD_Plugin.Admin
                     using (StreamReader sr = new StreamReader(pipeClient))
                     {
                         // Display the read text to the console
-                        string temp;
+                        string line;
                         // The line is awaited for 500 milliseconds at most, so a service that
                         // sends nothing cannot block the user interface.
                         var read = sr.ReadLineAsync();
-                        if (read.Wait(500) && (temp = read.Result) != null)
+                        if (read.Wait(500) && (line = read.Result) != null)
                         {
                             // Cycling through 1 to 3 dots shows each successful read; the counter
                             // also moves on failed connects, so the sequence can skip.
                             _counter++;
                             if (_counter % 3 == 0)
-                                _statusLable.Text = "Connected.   ";
+                                _statusLabel.Text = "Connected.   ";
                             else if (_counter % 3 == 1)
-                                _statusLable.Text = "Connected..  ";
+                                _statusLabel.Text = "Connected..  ";
                             else
-                                _statusLable.Text = "Connected... ";
+                                _statusLabel.Text = "Connected... ";
                         }
                         else
                         {
                             // No status line is shown like a service that is not running.
-                            _statusLable.Text = "Service not running.";
+                            _statusLabel.Text = "Service not running.";
                             _pictureBoxStatus.Image = Resources.icon_video_IVA_LowRes_11838_red16;
                             _statusTreeView.Nodes.Clear();
                             return;
@@ -135,59 +135,59 @@ namespace IVA_MAD_Plugin.Admin
 
                         // Field 0 is the keep-alive marker; each later field is
                         // "name<>eventCount<>True|False" for one camera.
-                        string[] p = Regex.Split(temp, "\t");
+                        string[] fields = Regex.Split(line, "\t");
 
-                        _debugBox.Text = temp;
+                        _debugBox.Text = line;
 
                         // A line with no camera fields leaves the old tree in place rather than
                         // clearing it.
-                        if (p.Count() == 1)
+                        if (fields.Count() == 1)
                             return;
 
-                        if ((p.Count() == 2) && (p[1] == ""))
+                        if ((fields.Count() == 2) && (fields[1] == ""))
                             return;
 
                         _statusTreeView.Nodes.Clear();
 
-                        TreeNode NodeOk = new TreeNode("OK");
-                        TreeNode NodeFaulty = new TreeNode("Faulty");
+                        TreeNode nodeOk = new TreeNode("OK");
+                        TreeNode nodeFaulty = new TreeNode("Faulty");
                         {
-                            TreeNode Node;
-                            for (int i = 0; i < p.Count(); i++)
+                            TreeNode cameraNode;
+                            for (int i = 0; i < fields.Count(); i++)
                             {
-                                string node = p[i];
+                                string field = fields[i];
                                 // If the first field is not the keep-alive marker the loop stops,
                                 // leaving both groups empty.
                                 if (i == 0)
                                 {
-                                    if (node == CommonStrings.KeepAliveMessages)
+                                    if (field == CommonStrings.KeepAliveMessages)
                                         continue;
                                     else
                                         break; // Nothing to do here
                                 }
 
-                                string[] result = Regex.Split(node, "<>");
+                                string[] parts = Regex.Split(field, "<>");
                                 // Fields that do not split into exactly three parts are skipped.
-                                if (result.Count() == 3)
+                                if (parts.Count() == 3)
                                 {
                                     int eventCount = 0;
                                     // An unparsable count becomes 0 instead of dropping the
                                     // camera.
-                                    int.TryParse(result[1], out eventCount);
-                                    Node = new IVACameraTreeNode(result[0], eventCount);
+                                    int.TryParse(parts[1], out eventCount);
+                                    cameraNode = new IVACameraTreeNode(parts[0], eventCount);
 
-                                    if (result[2] == "True")
-                                        NodeOk.Nodes.Add(Node);
+                                    if (parts[2] == "True")
+                                        nodeOk.Nodes.Add(cameraNode);
                                     else
-                                        NodeFaulty.Nodes.Add(Node);
+                                        nodeFaulty.Nodes.Add(cameraNode);
                                 }
                             }
 
                         }
                         // Faulty is added first so it is Nodes[0]; the expansion save above relies
                         // on this order.
-                        _statusTreeView.Nodes.Add(NodeFaulty);
-                        _statusTreeView.Nodes.Add(NodeOk);
+                        _statusTreeView.Nodes.Add(nodeFaulty);
+                        _statusTreeView.Nodes.Add(nodeOk);
 
                         if (_expandFault)
                             _statusTreeView.Nodes[0].Expand();
@@ -198,7 +198,7 @@ namespace IVA_MAD_Plugin.Admin
                 this.Update();
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -220,7 +220,7 @@ namespace IVA_MAD_Plugin.Admin
 
         private void InitializeComponent()
         {
-            this._statusLable = new System.Windows.Forms.Label();
+            this._statusLabel = new System.Windows.Forms.Label();
             this._statusTreeView = new System.Windows.Forms.TreeView();
             this._debugBox = new System.Windows.Forms.TextBox();
             this._pictureBoxStatus = new System.Windows.Forms.PictureBox();
@@ -230,14 +230,14 @@ namespace IVA_MAD_Plugin.Admin
             this.groupBox1.SuspendLayout();
             this.SuspendLayout();
             // 
-            // _statusLable
+            // _statusLabel
             // 
-            this._statusLable.AutoSize = true;
-            this._statusLable.Location = new System.Drawing.Point(28, 21);
-            this._statusLable.Name = "_statusLable";
-            this._statusLable.Size = new System.Drawing.Size(16, 13);
-            this._statusLable.TabIndex = 1;
-            this._statusLable.Text = "...";
+            this._statusLabel.AutoSize = true;
+            this._statusLabel.Location = new System.Drawing.Point(28, 21);
+            this._statusLabel.Name = "_statusLabel";
+            this._statusLabel.Size = new System.Drawing.Size(16, 13);
+            this._statusLabel.TabIndex = 1;
+            this._statusLabel.Text = "...";
             // 
             // _statusTreeView
             // 
@@ -276,7 +276,7 @@ namespace IVA_MAD_Plugin.Admin
             // groupBox1
             // 
             this.groupBox1.Controls.Add(this._pictureBoxStatus);
-            this.groupBox1.Controls.Add(this._statusLable);
+            this.groupBox1.Controls.Add(this._statusLabel);
             this.groupBox1.Location = new System.Drawing.Point(0, 3);
             this.groupBox1.Name = "groupBox1";
             this.groupBox1.Size = new System.Drawing.Size(377, 40);
