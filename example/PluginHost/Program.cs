@@ -125,9 +125,18 @@ namespace PluginHost
             return node != null && node.Tag is ItemNode ? node : null;
         }
 
+        /// <summary>
+        /// Disposes the panel's controls, so that a panel no longer shown stops its timers.
+        /// </summary>
+        private void ClearPanel()
+        {
+            while (_panel.Controls.Count > 0)
+                _panel.Controls[0].Dispose();
+        }
+
         private void ShowSelected(object sender, TreeViewEventArgs e)
         {
-            _panel.Controls.Clear();
+            ClearPanel();
             if (e.Node.Tag is PluginDefinition)
             {
                 _panel.Controls.Add(((PluginDefinition)e.Node.Tag).GenerateUserControl());
@@ -191,7 +200,7 @@ namespace PluginHost
             if (kindNode == null || !(_tree.SelectedNode.Tag is Item))
                 return;
             ((ItemNode)kindNode.Tag).ItemManager.DeleteItem((Item)_tree.SelectedNode.Tag);
-            _panel.Controls.Clear();
+            ClearPanel();
             FillItems(kindNode);
         }
     }

@@ -20,7 +20,7 @@ namespace VideoOS.Platform.SDK
         public static void Login(Uri serverUri, bool masterOnly)
         {
             if (!serverUri.IsLoopback || !Site.Exists)
-                throw new Platform.ServerNotFoundMIPException("Server not found: " + serverUri);
+                throw new Platform.ServerNotFoundMIPException("no server answers at " + serverUri);
         }
     }
 }
